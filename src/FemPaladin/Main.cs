@@ -7,7 +7,6 @@ using BepInEx;
 using System.Runtime.CompilerServices;
 using System.Reflection;
 using BepInEx.Configuration;
-using RoR2.ContentManagement;
 using MonoMod.RuntimeDetour;
 
 
