@@ -15,11 +15,11 @@ public class ExampleTests
     private static string ConfigFile(string game) => Path.Combine(game, "BepInEx", @"config\FemPaladin.cfg");
 
     [Fact]
-    public void FreshGameGetsFemaleSkinWithClaymoreAndWritesConfig()
+    public void FreshGameGetsFemaleSkinsWithClaymoreAndWritesConfig()
     {
         var game = Directory.CreateTempSubdirectory().FullName;
         var output = Run(game);
-        Assert.Contains("Default (female)\n  meshPaladin: FemPaladinMesh\n  meshSword: meshSword\n", output);
+        Assert.EndsWith("Default (female)\n  meshPaladin: FemPaladinMesh\n  meshSword: meshSword\nmonsoon (female)\n  meshPaladin: FemPaladinMesh\n", output);
         Assert.Contains("Use Default Sword = False", File.ReadAllText(ConfigFile(game)));
     }
 

@@ -18,7 +18,7 @@ namespace FemPaladin
     public class Main : BaseUnityPlugin
     {
         private string manifestResourceStreamPath = "FemPaladin.fempaladinmesh";
-        private string bodyString = "paladinBody";
+        private string bodyString = "RobPaladinBody";
 
         private string skin1Path = "Assets/Resources/PaladinCustom/P2/FemPaladinMesh.mesh";
 
@@ -71,6 +71,7 @@ namespace FemPaladin
             var hook = new Hook(typeof(SkinDef).GetMethod("Awake", BindingFlags.NonPublic | BindingFlags.Instance), this.GetType().GetMethod(nameof(Nothing), (BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static)), this);
             hook.Apply();
             AddSkin();
+            AddMonsoonSkin();
             hook.Undo();
 
         }
