@@ -46,15 +46,16 @@ namespace BepInEx.Configuration
         public ConfigEntry<T> Bind<T>(ConfigDefinition configDefinition, T defaultValue, ConfigDescription configDescription)
         {
             var entry = new ConfigEntry<T> { Value = defaultValue };
+            var converter = TypeDescriptor.GetConverter(typeof(T));
             data.Sections.AddSection(configDefinition.Section);
             var keys = data[configDefinition.Section];
             try
             {
                 if (keys.ContainsKey(configDefinition.Key))
-                    entry.Value = (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(keys[configDefinition.Key]);
+                    entry.Value = (T)converter.ConvertFromInvariantString(keys[configDefinition.Key]);
             }
             catch (Exception) { }
-            keys[configDefinition.Key] = TypeDescriptor.GetConverter(typeof(T)).ConvertToInvariantString(entry.Value);
+            keys[configDefinition.Key] = converter.ConvertToInvariantString(entry.Value);
             keys.GetKeyData(configDefinition.Key).Comments = new() { configDescription.Description };
             parser.WriteFile(path, data);
             return entry;
