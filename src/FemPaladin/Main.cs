@@ -61,7 +61,6 @@ namespace FemPaladin
         private void LanguageLoadStrings(Action<RoR2.Language> orig, RoR2.Language self)
         {
             orig.Invoke(self);
-            string text = self.name.ToLower();
             self.SetStringByToken(skin1Token, skin1Name);
             self.SetStringByToken(skin2Token, skin2Name);
         }
