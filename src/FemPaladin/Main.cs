@@ -37,7 +37,7 @@ namespace FemPaladin
         private string swatch2Path = "Assets/Resources/PaladinCustom/Swatches/texSkinSwatches_0.asset";
 
         private int rendererInt = 3;
-        private AssetBundle dankBundle;
+        private AssetBundle assetBundle;
 
         public ConfigFile SwordConfig;
 
@@ -50,7 +50,7 @@ namespace FemPaladin
             var assembly = Assembly.GetExecutingAssembly();
             using (var assetStream = assembly.GetManifestResourceStream(manifestResourceStreamPath))
             {
-                dankBundle = AssetBundle.LoadFromStream(assetStream);
+                assetBundle = AssetBundle.LoadFromStream(assetStream);
             }
 
             BodyCatalog.availability.CallWhenAvailable(BodyCatalogInit);
@@ -95,7 +95,7 @@ namespace FemPaladin
 
                 var skindef = ScriptableObject.CreateInstance<SkinDef>();
 
-                skindef.icon = dankBundle.LoadAsset<Sprite>(swatch1Path);
+                skindef.icon = assetBundle.LoadAsset<Sprite>(swatch1Path);
                 skindef.name = skin1Name;
                 skindef.nameToken = skin1Token;
                 skindef.rootObject = model;
@@ -133,12 +133,12 @@ namespace FemPaladin
                     {
                         new SkinDef.MeshReplacement
                         {
-                            mesh = dankBundle.LoadAsset<Mesh>(skin1Path),
+                            mesh = assetBundle.LoadAsset<Mesh>(skin1Path),
                             renderer = renderers[bodyInt],
                         },
                         new SkinDef.MeshReplacement
                         {
-                            mesh = dankBundle.LoadAsset<Mesh>("Assets/Resources/PaladinCustom/P2/meshSword.mesh"),
+                            mesh = assetBundle.LoadAsset<Mesh>("Assets/Resources/PaladinCustom/P2/meshSword.mesh"),
                             renderer = renderers[swordInt]
                         }
                     };
@@ -149,7 +149,7 @@ namespace FemPaladin
                     {
                         new SkinDef.MeshReplacement
                         {
-                            mesh = dankBundle.LoadAsset<Mesh>(skin1Path),
+                            mesh = assetBundle.LoadAsset<Mesh>(skin1Path),
                             renderer = renderers[bodyInt],
                         }
                     };
@@ -191,7 +191,7 @@ namespace FemPaladin
 
                 var skindef = ScriptableObject.CreateInstance<SkinDef>();
 
-                skindef.icon = dankBundle.LoadAsset<Sprite>(swatch2Path);
+                skindef.icon = assetBundle.LoadAsset<Sprite>(swatch2Path);
                 skindef.name = skin2Name;
                 skindef.nameToken = skin2Token;
                 skindef.rootObject = model;
@@ -205,7 +205,7 @@ namespace FemPaladin
                 {
                     new SkinDef.MeshReplacement
                     {
-                        mesh = dankBundle.LoadAsset<Mesh>(skin2Path),
+                        mesh = assetBundle.LoadAsset<Mesh>(skin2Path),
                         renderer = renderers[rendererInt],
                     }
                 };
